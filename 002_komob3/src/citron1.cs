@@ -11,7 +11,6 @@ namespace kom_ob_3
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
     using System.Xml;
-    using trida_3;
 
     public class citron1
     {
@@ -742,7 +741,7 @@ namespace kom_ob_3
                 string heslo_cert2 = h_dekl;
                 X509Certificate2 x509cert2 = new X509Certificate2(jmeno_cert2, heslo_cert2);
 
-                string cesta_k_podp_xml_souboru = modul_obalka_3.C_SignXmlFile_6_3(cjs_1, zdroj, x509cert2);
+                string cesta_k_podp_xml_souboru = SignXmlFile_6(cjs_1, zdroj, x509cert2, 2);
 
                 if (cesta_k_podp_xml_souboru.Length > 0)
                 {
@@ -1356,11 +1355,11 @@ namespace kom_ob_3
 
             if (xnode != null)
             {
-                h_020 = false;
+                h_020 = true;
             }
             else
             {
-                h_020 = true;
+                h_020 = false;
             }
             //****************************************************
             XmlNode wNode_11 = xmlDoc.SelectSingleNode("EcrObalka/XmlZprava/EncryptedData/EncryptionMethod");
@@ -1493,11 +1492,11 @@ namespace kom_ob_3
 
             if (xnode != null)
                 {
-                    h_020 = false;
+                    h_020 = true;
                 }
                 else
                 {
-                    h_020 = true;
+                    h_020 = false;
                 }
                 //****************************************************
             XmlNode wNode_11 = xmlDoc.SelectSingleNode("EcrEnvelope/XmlMessage/EncryptedData/EncryptionMethod");
@@ -1916,8 +1915,7 @@ namespace kom_ob_3
 
                             TripleDESCryptoServiceProvider TripleDESKey = new TripleDESCryptoServiceProvider();
                             TripleDESKey.Key = PlainText;
-                            TrippleDESDocumentEncryption dde2 = new TrippleDESDocumentEncryption(xdoc, TripleDESKey);
-                            dde2.Decrypt();
+                            Decrypt_D(xdoc, TripleDESKey);
                             xdoc.Save(cjs10);
                             break;
                         default:
@@ -2541,8 +2539,7 @@ namespace kom_ob_3
 
                             TripleDESCryptoServiceProvider TripleDESKey = new TripleDESCryptoServiceProvider();
                             TripleDESKey.Key = PlainText;
-                            TrippleDESDocumentEncryption dde2 = new TrippleDESDocumentEncryption(xdoc, TripleDESKey);
-                            dde2.Decrypt();
+                            Decrypt_D(xdoc, TripleDESKey);
                             xdoc.Save(cjs10);
                             break;
                         default:
