@@ -20,7 +20,6 @@ using System.ServiceModel;
 
 
 using trida_2_3;
-using trida_3;
     
 
 
@@ -1705,6 +1704,7 @@ namespace trida_1
                         }
                         else
                         {
+                            pocet_px = pocet_px + 1;
                             zapis_do_logu(ref   TPP, "Byl vložen soubor " + cesta + f.Name + " do obálky");
                         }
                     }//if ((chyba01.Length == 0) & (f.Name.ToUpper().StartsWith(zk_dekl.ToUpper())))
@@ -2040,7 +2040,7 @@ namespace trida_1
                 X509Certificate2 cert = new X509Certificate2(POP[1], POP[2]);
                 int hash_alg = 2;
                 string s6;
-                s6=modul_obalka_3.C_SignXmlFile_6_3(t_soubor_request, soub_vytvoreny_podpisem, cert);
+                s6=kom_ob_3.citron1.SignXmlFile_6(t_soubor_request, soub_vytvoreny_podpisem, cert, hash_alg);
                 vlozeni_do_obalky_1(soub_vytvoreny_podpisem, vz_soub, PEO);
                 if (TPP.p_zobrazovat_cesty_souboru[TPP.acrp] == 2)
                 {
@@ -2619,7 +2619,7 @@ namespace trida_1
             {
                 int hash_alg = 2;
                 string s6;
-                s6=modul_obalka_3.C_SignXmlFile_6_3(t_soubor_request, soub_vytvoreny_podpisem, cert);
+                s6=kom_ob_3.citron1.SignXmlFile_6(t_soubor_request, soub_vytvoreny_podpisem, cert, hash_alg);
                 vlozeni_do_obalky_1(soub_vytvoreny_podpisem, vz_soub, PEO);
                 if (TPP.p_zobrazovat_cesty_souboru[TPP.acrp] == 2)
                 {
@@ -3047,7 +3047,7 @@ namespace trida_1
             cjs_2 = test_adr_cesty(TPP.p_adresar_po_get[TPP.acrp]) + Path.GetFileName(cjs_1);
             string temp_adr = TPP.p_adresar_temp;
             string arg_claimed_crypt = TPP.p_cjs_uzivatelsky_sifrovaci[TPP.acrp];
-            string arg_claimed_pass = TPP.p_heslo_uzivatelsky_podpis[TPP.acrp];
+            string arg_claimed_pass = TPP.p_heslo_uzivatelsky_sifrovaci[TPP.acrp];
             
             bool ind01_val = true;
             bool ind01 = true;

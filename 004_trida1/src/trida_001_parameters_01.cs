@@ -231,9 +231,10 @@ namespace trida_1
             seznam_pp_uzivatelu = 0;
             Form_t2 = null;
             popis_001 = "";
-            // Captured once at construction. If the working directory changes later, this value
-            // keeps the startup folder while relative names such as log\ follow the new directory.
-            root_acomport = Directory.GetCurrentDirectory();
+            // Captured once at construction, with a closing backslash so that names such as log\
+            // can be appended. If the working directory changes later, this value keeps the
+            // startup folder while relative names follow the new directory.
+            root_acomport = Directory.GetCurrentDirectory() + "\\";
             form1_label5_text = "";
             form1_label6_text = "";
             form1_label12_text = "";
