@@ -4,7 +4,7 @@
 #   start.sh PORT ACCOUNTS [NEXTPOLLIN [FROM UNTIL TYPE DESCRIPTION]]
 # Once, it makes a self-signed certificate for 127.0.0.1 (makecert) and trusts it for the
 # current user (cert-sync --user); once per port, it binds it to the port for Mono's
-# HttpListener (httpcfg).
+# HttpListener (httpcfg), again when the certificate has changed.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 port=$1
@@ -16,7 +16,9 @@ if [ ! -f "$cert/hub.cer" ]; then
     openssl x509 -inform DER -in "$cert/hub.cer" -out "$cert/hub.pem"
     cert-sync --user "$cert/hub.pem" >/dev/null
 fi
-if [ ! -f "$HOME/.config/.mono/httplistener/$port.cer" ]; then
+bound="$HOME/.config/.mono/httplistener/$port.cer"
+if ! cmp -s "$cert/hub.cer" "$bound"; then
+    [ ! -f "$bound" ] || httpcfg -del -port "$port" >/dev/null
     httpcfg -add -port "$port" -cert "$cert/hub.cer" -pvk "$cert/hub.pvk" >/dev/null
 fi
 [ -n "$2" ] || exit 0
