@@ -75,9 +75,7 @@ namespace tests
         public void Hlavni_okno_posle_a_stahne_zpravu_pres_hub()
         {
             string send = PracovniSlozka("0");
-            string prac = pr.Adr, g1 = "", g2 = "";
-            Assert.Equal("", new kom_ob_3.citron1().vytvor_obalku_3(ref prac, pr.Soubor("zdroj.xml", KomOb3Tests.Zprava), send + "/zprava.xml",
-                Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, "EC01", 2, "ICS", "test", "1.0", ""));
+            pr.Obalka(3, "EC01", send + "/zprava.xml");
 
             using (var okno = new client_a.Form1())
             {

@@ -75,16 +75,6 @@ namespace tests
             return pr.Adr + jmeno + Path.DirectorySeparatorChar;
         }
 
-        private string Obalka(int verze, string ident, string cil)
-        {
-            string prac = Slozka("prac"), g1 = "", g2 = "", zdroj = pr.Soubor("zdroj.xml", KomOb3Tests.Zprava);
-            var ko = new kom_ob_3.citron1();
-            Assert.Equal("", verze == 2
-                ? ko.vytvor_obalku_2(ref prac, zdroj, cil, Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", "")
-                : ko.vytvor_obalku_3(ref prac, zdroj, cil, Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", ""));
-            return cil;
-        }
-
         /// <summary>How many messages wait in the permit's mailbox.</summary>
         private int Cekajici(string povoleni, string heslo)
         {
@@ -104,9 +94,9 @@ namespace tests
             File.WriteAllLines(pr.Adr + "parametry.txt", new[] { "EC01", "heslo1", "ACOMMPORT", "6.3.8", "", "", "1",
                 "https://nikde.invalid/", Url, send, Slozka("prijem"), archiv, "0", "1", "0", "1", "", "" });
             Assert.Equal("", tm.nacti_parametry(ref TPP));
-            Obalka(3, "EC01", send + "a.xml");
-            Obalka(3, "EC99", send + "b.xml");
-            Obalka(2, "EC01", send + "c.xml");
+            pr.Obalka(3, "EC01", send + "a.xml");
+            pr.Obalka(3, "EC99", send + "b.xml");
+            pr.Obalka(2, "EC01", send + "c.xml");
 
             tm.funkce_run_send(ref TPP);
 

@@ -19,15 +19,7 @@ namespace tests
         public KomOb3Tests() { prac = pr.Adr + "prac" + Path.DirectorySeparatorChar; Directory.CreateDirectory(prac); }
         public void Dispose() { pr.Dispose(); }
 
-        private string Vytvor(int verze)
-        {
-            string zdroj = pr.Soubor("zprava.xml", Zprava), obalka = pr.Adr + "obalka.xml", g1 = "", g2 = "";
-            string chyba = verze == 2
-                ? ko.vytvor_obalku_2(ref prac, zdroj, obalka, Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, "EC01", 2, "ICS", "test", "1.0", "")
-                : ko.vytvor_obalku_3(ref prac, zdroj, obalka, Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, "EC01", 2, "ICS", "test", "1.0", "");
-            Assert.Equal("", chyba);
-            return obalka;
-        }
+        private string Vytvor(int verze) { return pr.Obalka(verze, "EC01", pr.Adr + "obalka.xml"); }
 
         private string Otevri(string obalka, string pfx, string heslo, ref bool valid_sign)
         {

@@ -32,6 +32,21 @@ namespace tests
             return Adr + jmeno;
         }
 
+        /// <summary>
+        /// A v2 or v3 envelope at cil around KomOb3Tests.Zprava, for the participant ident,
+        /// signed with the user's PFX and encrypted for the customs CER.
+        /// </summary>
+        public string Obalka(int verze, string ident, string cil)
+        {
+            string prac = Adr + "prac" + Path.DirectorySeparatorChar, g1 = "", g2 = "", zdroj = Soubor("zdroj.xml", KomOb3Tests.Zprava);
+            Directory.CreateDirectory(prac);
+            var ko = new kom_ob_3.citron1();
+            Assert.Equal("", verze == 2
+                ? ko.vytvor_obalku_2(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", "")
+                : ko.vytvor_obalku_3(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", ""));
+            return cil;
+        }
+
         public void Dispose()
         {
             Directory.SetCurrentDirectory(puvodni);

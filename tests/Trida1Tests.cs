@@ -57,10 +57,7 @@ namespace tests
         [Fact]
         public void Vyjmuti_po_stazeni_heslem_sifrovaciho_certifikatu()
         {
-            string prac = Slozka("prac"), g1 = "", g2 = "";
-            string obalka = Slozka("prijem") + "zprava.xml";
-            Assert.Equal("", new kom_ob_3.citron1().vytvor_obalku_3(ref prac, pr.Soubor("zdroj.xml", KomOb3Tests.Zprava), obalka,
-                Prostredi.Data + "uzivatel.pfx", "podpis", Prostredi.Data + "celni.cer", ref g1, ref g2, true, "EC01", 2, "ICS", "test", "1.0", ""));
+            string obalka = pr.Obalka(3, "EC01", Slozka("prijem") + "zprava.xml");
             TPP.p_po_get_vyjmout_z_obalky[0] = 2;
             TPP.p_adresar_po_get[0] = Slozka("po_get");
             TPP.p_adresar_po_get_arch[0] = pr.Adr + "po_get_arch";
