@@ -2,9 +2,9 @@
 # Stand-in for the customs hub: starts hub.exe on https://127.0.0.1:PORT/COMINTest/Proxy.svc.
 #   start.sh PORT                   only prepares the certificate for the port
 #   start.sh PORT ACCOUNTS [NEXTPOLLIN [FROM UNTIL TYPE DESCRIPTION]]
-# Once, it makes a self-signed certificate for 127.0.0.1 (makecert); it trusts it for the
-# current user (cert-sync --user); once per port, it binds it to the port for Mono's
-# HttpListener (httpcfg), again when the certificate has changed.
+# Once, it makes a self-signed certificate for 127.0.0.1 (makecert) and trusts it for the
+# current user (cert-sync --user), again when the store has lost it; once per port, it binds it
+# to the port for Mono's HttpListener (httpcfg), again when the certificate has changed.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 port=$1
@@ -15,8 +15,11 @@ if [ ! -f "$cert/hub.cer" ]; then
     makecert -r -n "CN=127.0.0.1" -m 120 -sv "$cert/hub.pvk" "$cert/hub.cer" >/dev/null
     openssl x509 -inform DER -in "$cert/hub.cer" -out "$cert/hub.pem"
 fi
-# Trusted on every start: another checkout's certificate for 127.0.0.1 replaces it in the store.
-cert-sync --user "$cert/hub.pem" >/dev/null
+# Trusted again whenever it is missing from the user's store: cert-sync takes its list as the
+# whole store, so another checkout's certificate for 127.0.0.1 replaces this one.
+if ! cat "$HOME"/.config/.mono/new-certs/Trust/* 2>/dev/null | tr -d '\n' | grep -qF "$(grep -v -- ----- "$cert/hub.pem" | tr -d '\n')"; then
+    cert-sync --user "$cert/hub.pem" >/dev/null
+fi
 bound="$HOME/.config/.mono/httplistener/$port.cer"
 if ! cmp -s "$cert/hub.cer" "$bound"; then
     [ ! -f "$bound" ] || httpcfg -del -port "$port" >/dev/null
