@@ -16,9 +16,13 @@ if [ ! -f "$cert/hub.cer" ]; then
     openssl x509 -inform DER -in "$cert/hub.cer" -out "$cert/hub.pem"
 fi
 # Trusted again whenever it is missing from the user's store: cert-sync takes its list as the
-# whole store, so another checkout's certificate for 127.0.0.1 replaces this one.
-if ! cat "$HOME"/.config/.mono/new-certs/Trust/* 2>/dev/null | tr -d '\n' | grep -qF "$(grep -v -- ----- "$cert/hub.pem" | tr -d '\n')"; then
+# whole store, so another checkout's certificate for 127.0.0.1 replaces this one. While that one
+# is still trusted, cert-sync adds this one and then removes the old one under the same file name
+# (the subject's hash), leaving the store empty; a second cert-sync then adds this one.
+trusted() { cat "$HOME"/.config/.mono/new-certs/Trust/* 2>/dev/null | tr -d '\n' | grep -qF "$(grep -v -- ----- "$cert/hub.pem" | tr -d '\n')"; }
+if ! trusted; then
     cert-sync --user "$cert/hub.pem" >/dev/null
+    trusted || cert-sync --user "$cert/hub.pem" >/dev/null
 fi
 bound="$HOME/.config/.mono/httplistener/$port.cer"
 if ! cmp -s "$cert/hub.cer" "$bound"; then
