@@ -3,6 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 using kom_ob_3;
 using Xunit;
@@ -21,21 +22,22 @@ namespace tests
 
         private string Vytvor(int verze) { return pr.Obalka(verze, "EC01", pr.Adr + "obalka.xml"); }
 
-        private string Otevri(string obalka, string pfx, string heslo, ref bool valid_sign)
+        private string Otevri(string obalka, string pfx, string heslo, ref bool valid_sign, string podpis_cer = "uzivatel.cer")
         {
             string rppzso = "";
-            return ko.zpracuj_obalku_3(ref prac, obalka, pr.Adr + "vystup.xml", Prostredi.Data + pfx, heslo, ref valid_sign, true, ref rppzso);
+            return ko.zpracuj_obalku_3(ref prac, obalka, pr.Adr + "vystup.xml", Prostredi.Data + pfx, heslo, Prostredi.Data + podpis_cer, ref valid_sign, true, ref rppzso);
         }
 
         /// <summary>
         /// A v3 envelope around the signed message, its Data left plain when klic is null and
-        /// otherwise encrypted with klic for the customs certificate, laid out as citron1 does.
+        /// otherwise encrypted with klic for the customs certificate, laid out as citron1 does;
+        /// za_daty stands after the Data element.
         /// </summary>
-        private string RucniObalka(string podepsana, SymmetricAlgorithm klic)
+        private string RucniObalka(string podepsana, SymmetricAlgorithm klic, string za_daty = "")
         {
             string cjs = pr.Adr + "rucni.xml";
             File.WriteAllText(cjs, "<EcrEnvelope xmlns=\"http://www.cs.mfcr.cz/schemas/EcrEnvelope/V_3.0\"><Header EnvelopeGuid=\"g\" Domain=\"ICS\" />"
-                + "<MessageMetadata Type=\"CZ515A\" /><XmlMessage SignatureContext=\"datacontent\"><Data>" + podepsana + "</Data></XmlMessage></EcrEnvelope>");
+                + "<MessageMetadata Type=\"CZ515A\" /><XmlMessage SignatureContext=\"datacontent\"><Data>" + podepsana + "</Data>" + za_daty + "</XmlMessage></EcrEnvelope>");
             if (klic == null)
                 return cjs;
             XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
@@ -69,11 +71,45 @@ namespace tests
             bool valid_sign = false;
             string rppzso = "";
             string chyba = verze == 2
-                ? ko.zpracuj_obalku_2(ref prac, obalka, pr.Adr + "vystup.xml", Prostredi.Data + "celni.pfx", "sifra", ref valid_sign, true, ref rppzso)
+                ? ko.zpracuj_obalku_2(ref prac, obalka, pr.Adr + "vystup.xml", Prostredi.Data + "celni.pfx", "sifra", Prostredi.Data + "uzivatel.cer", ref valid_sign, true, ref rppzso)
                 : Otevri(obalka, "celni.pfx", "sifra", ref valid_sign);
             Assert.Equal("", chyba);
             Assert.True(valid_sign);
             Assert.Contains(Zprava, File.ReadAllText(pr.Adr + "vystup.xml", Encoding.GetEncoding(1250)));
+
+            // The signature is checked against the expected signer's certificate, not the one it carries.
+            Assert.Equal("", Otevri(obalka, "celni.pfx", "sifra", ref valid_sign, "celni.cer"));
+            Assert.False(valid_sign);
+        }
+
+        [Fact]
+        public void Certifikat_s_dlouhym_seriovym_cislem()
+        {
+            string obalka = "", chyba = "";
+            Assert.Equal(0, Prostredi.ZavirejOkna(() => obalka = pr.Obalka(3, "EC01", pr.Adr + "obalka.xml", "velke.cer")));
+            Assert.Contains("<X509SerialNumber>1885667171979194497</X509SerialNumber>", File.ReadAllText(obalka));
+            bool valid_sign = false;
+            Assert.Equal(0, Prostredi.ZavirejOkna(() => chyba = Otevri(obalka, "velke.pfx", "velke", ref valid_sign)));
+            Assert.Equal("", chyba);
+            Assert.True(valid_sign);
+            Assert.Contains(Zprava, File.ReadAllText(pr.Adr + "vystup.xml", Encoding.GetEncoding(1250)));
+        }
+
+        [Fact]
+        public void Prosly_klic_meni_hodiny_jen_pri_svem_rozsifrovani()
+        {
+            string obalka = Vytvor(3);
+            bool valid_sign = false;
+            string chyba = "";
+            // Answered Yes ("continue anyway"), then refused for its serial number before any decryption.
+            Assert.Equal(2, Prostredi.ZavirejOkna(() => chyba = Otevri(obalka, "stara.pfx", "sifra", ref valid_sign), DialogResult.Yes));
+            Assert.StartsWith("Byl zjištěn rozdíl seriových čísel", chyba);
+
+            // The next decryption does not set the clock (here that would fail, as there is no kernel32).
+
+            Assert.Equal(0, Prostredi.ZavirejOkna(() => chyba = Otevri(obalka, "celni.pfx", "sifra", ref valid_sign)));
+            Assert.Equal("", chyba);
+            Assert.True(valid_sign);
         }
 
         [Fact]
@@ -97,6 +133,16 @@ namespace tests
             Assert.Equal("", Otevri(RucniObalka(Podepsana().Replace("Čajová", "Kávová"), null), "celni.pfx", "sifra", ref valid_sign));
             Assert.False(valid_sign);
             Assert.Contains("Kávová konvice", File.ReadAllText(pr.Adr + "vystup.xml", Encoding.GetEncoding(1250)));
+
+            // A signature after the Data element is put back into the message before it is checked.
+            string podepsana = Podepsana();
+            int od = podepsana.IndexOf("<Signature"), delka = podepsana.IndexOf("</Signature>") + 12 - od;
+            valid_sign = false;
+            string chyba = "";
+            Assert.Equal(0, Prostredi.ZavirejOkna(() => chyba = Otevri(RucniObalka(podepsana.Remove(od, delka), null, podepsana.Substring(od, delka)), "celni.pfx", "sifra", ref valid_sign)));
+            Assert.Equal("", chyba);
+            Assert.True(valid_sign);
+            Assert.Contains("Čajová konvice", File.ReadAllText(pr.Adr + "vystup.xml", Encoding.GetEncoding(1250)));
         }
 
         [Fact]
@@ -165,7 +211,7 @@ namespace tests
         [Fact]
         public void Azbuka_na_cisla_kodove_stranky()
         {
-            Assert.Equal("192255" + "65" + "168", ko.uni_do_asci("АяAЁ"));
+            Assert.Equal("\u00C0\u00FFA\u00A8", ko.uni_do_asci("АяAЁ"));
         }
 
         [Fact]

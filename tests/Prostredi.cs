@@ -36,14 +36,14 @@ namespace tests
         /// A v2 or v3 envelope at cil around KomOb3Tests.Zprava, for the participant ident,
         /// signed with the user's PFX and encrypted for the customs CER.
         /// </summary>
-        public string Obalka(int verze, string ident, string cil)
+        public string Obalka(int verze, string ident, string cil, string celni = "celni.cer")
         {
             string prac = Adr + "prac" + Path.DirectorySeparatorChar, g1 = "", g2 = "", zdroj = Soubor("zdroj.xml", KomOb3Tests.Zprava);
             Directory.CreateDirectory(prac);
             var ko = new kom_ob_3.citron1();
             Assert.Equal("", verze == 2
-                ? ko.vytvor_obalku_2(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", "")
-                : ko.vytvor_obalku_3(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + "celni.cer", ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", ""));
+                ? ko.vytvor_obalku_2(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + celni, ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", "")
+                : ko.vytvor_obalku_3(ref prac, zdroj, cil, Data + "uzivatel.pfx", "podpis", Data + celni, ref g1, ref g2, true, ident, 2, "ICS", "test", "1.0", ""));
             return cil;
         }
 
@@ -55,9 +55,10 @@ namespace tests
 
         /// <summary>
         /// Runs akce while a timer on this thread closes every window the code opens (its
-        /// MessageBox calls block until closed), and returns how many were closed.
+        /// MessageBox calls block until closed), and returns how many were closed. The first window
+        /// is answered with odpoved when one is given.
         /// </summary>
-        public static int ZavirejOkna(Action akce)
+        public static int ZavirejOkna(Action akce, DialogResult odpoved = DialogResult.None)
         {
             int zavreno = 0;
             var casovac = new Timer { Interval = 300 };
@@ -65,7 +66,8 @@ namespace tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    zavreno++;
+                    if (zavreno++ == 0 && odpoved != DialogResult.None)
+                        f.DialogResult = odpoved;
                     f.Close();
                 }
             };

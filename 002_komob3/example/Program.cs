@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 
 namespace kom_ob_3_example
 {
@@ -33,7 +34,10 @@ namespace kom_ob_3_example
             }
             Console.WriteLine("obálka: " + obalka);
 
-            chyba = ko.zpracuj_obalku_3(ref prac_adr, obalka, zprava, args[4], args[5], ref valid_sign, true, ref rppzso);
+            // The envelope is signed with the user's key, so its signature is checked against the user's certificate.
+            string podpis_cer = prac_adr + "podpis.cer";
+            File.WriteAllBytes(podpis_cer, new X509Certificate2(args[1], args[2]).Export(X509ContentType.Cert));
+            chyba = ko.zpracuj_obalku_3(ref prac_adr, obalka, zprava, args[4], args[5], podpis_cer, ref valid_sign, true, ref rppzso);
             if (chyba.Length > 0)
             {
                 Console.WriteLine(chyba);

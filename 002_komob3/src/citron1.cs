@@ -1,7 +1,9 @@
 namespace kom_ob_3
 {
     using System;
+    using System.Globalization;
     using System.IO;
+    using System.Numerics;
     using System.Runtime.InteropServices;
     using System.Security;
     using System.Security.Cryptography;
@@ -234,7 +236,7 @@ namespace kom_ob_3
                 X509Certificate2 publicCert = new X509Certificate2(cert);
 
                 string Issuer = publicCert.Issuer;
-                string SerNumInt = (Convert.ToInt32(publicCert.SerialNumber, 16)).ToString();
+                string SerNumInt = BigInteger.Parse("0" + publicCert.SerialNumber, NumberStyles.HexNumber).ToString();
 
 
                 //provedu kontrolu platnosti 
@@ -264,7 +266,7 @@ namespace kom_ob_3
 
                 if (mes == true)
                 {
-                    int int_num = Convert.ToInt32(publicCert2.SerialNumber, 16);
+                    BigInteger int_num = BigInteger.Parse("0" + publicCert2.SerialNumber, NumberStyles.HexNumber);
                     string cert_udaje = "X509 Version {0}  " +
                         publicCert2.Version + '\r' +
                         "1     " + publicCert2.Subject + '\r' +
@@ -668,7 +670,7 @@ namespace kom_ob_3
                 X509Certificate2 publicCert = new X509Certificate2(cert);
 
                 string Issuer = publicCert.Issuer;
-                string SerNumInt = (Convert.ToInt32(publicCert.SerialNumber, 16)).ToString();
+                string SerNumInt = BigInteger.Parse("0" + publicCert.SerialNumber, NumberStyles.HexNumber).ToString();
 
 
                 //provedu kontrolu platnosti 
@@ -698,7 +700,7 @@ namespace kom_ob_3
 
                 if (mes == true)
                 {
-                    int int_num = Convert.ToInt32(publicCert2.SerialNumber, 16);
+                    BigInteger int_num = BigInteger.Parse("0" + publicCert2.SerialNumber, NumberStyles.HexNumber);
                     string cert_udaje = "X509 Version {0}  " +
                         publicCert2.Version + '\r' +
                         "1     " + publicCert2.Subject + '\r' +
@@ -987,9 +989,8 @@ namespace kom_ob_3
                 }
                
 
-                XmlTextReader xmltr = new XmlTextReader(FileName);
-                Doc.Load(xmltr);
-                xmltr.Close();
+                using (XmlTextReader xmltr = new XmlTextReader(FileName))
+                    Doc.Load(xmltr);
 
                 SignedXml signedXml =new SignedXml(Doc);
 
@@ -1260,8 +1261,8 @@ namespace kom_ob_3
             // Load the signature node.
             signedXml.LoadXml((XmlElement)nodeList[0]);
 
-            // Check the signature and return the result.
-            return signedXml.CheckSignature();
+            // Check the signature against the customs key and return the result.
+            return signedXml.CheckSignature(Key);
 
 
         }
@@ -1559,7 +1560,7 @@ namespace kom_ob_3
         ////////// ZPRACUJ OBALKU ////////////
         //************************************************************************
 
-        public string zpracuj_obalku_2(ref string prac_adr, string cjs1, string cjs6, string cjs_k1, string h_dekl, ref bool valid_sign, bool dells, ref string rppzso)
+        public string zpracuj_obalku_2(ref string prac_adr, string cjs1, string cjs6, string cjs_k1, string h_dekl, string cjs_k4, ref bool valid_sign, bool dells, ref string rppzso)
         {
 
             bool mes = File.Exists(@"mes.txt");
@@ -1574,7 +1575,7 @@ namespace kom_ob_3
 
             if (verze_obalky_cislo == 3)
             {
-                chyba = zpracuj_obalku_3(ref prac_adr, cjs1, cjs6, cjs_k1, h_dekl, ref valid_sign, dells, ref rppzso);
+                chyba = zpracuj_obalku_3(ref prac_adr, cjs1, cjs6, cjs_k1, h_dekl, cjs_k4, ref valid_sign, dells, ref rppzso);
                 return chyba;
             }
             else
@@ -1719,6 +1720,7 @@ namespace kom_ob_3
                     {
                         MessageBox.Show("60");
                     }
+                    zmena_sys_data = false;
                     //provedu kontrolu platnosti 
                     if (System.DateTime.Now.Date > publicCert2.NotAfter)
                     {
@@ -1800,8 +1802,8 @@ namespace kom_ob_3
 
                     X509Certificate2 certZasifEnc2 = new X509Certificate2(cjs_k1, h_dekl);
 
-                    int int_num = Convert.ToInt32(certZasifEnc2.SerialNumber, 16);
-                    int SerNumInt_01 = int.Parse(h_018);
+                    BigInteger int_num = BigInteger.Parse("0" + certZasifEnc2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger SerNumInt_01 = BigInteger.Parse(h_018);
                     if (int_num != SerNumInt_01)
                     {
                         string udaje_chyba = "Byl zjištěn rozdíl seriových čísel " + '\r' + '\r'
@@ -1851,12 +1853,12 @@ namespace kom_ob_3
                     {
                         vrat_sys_datum = true;
 
-                        DateTime dt_a = DateTime.Now;
+                        DateTime dt_a = DateTime.UtcNow;
 
                         new_year = Convert.ToInt16(dt_a.Year);
                         new_month = Convert.ToInt16(dt_a.Month);
                         new_day = Convert.ToInt16(dt_a.Day);
-                        hour = Convert.ToInt16(dt_a.Hour - 1);
+                        hour = Convert.ToInt16(dt_a.Hour);
                         min = Convert.ToInt16(dt_a.Minute);
                         sec = Convert.ToInt16(dt_a.Second);
 
@@ -1928,10 +1930,10 @@ namespace kom_ob_3
                     {
                         vrat_sys_datum = false;
 
-                        DateTime dt_a = DateTime.Now;
+                        DateTime dt_a = DateTime.UtcNow;
 
 
-                        hour = Convert.ToInt16(dt_a.Hour - 1);
+                        hour = Convert.ToInt16(dt_a.Hour);
                         min = Convert.ToInt16(dt_a.Minute);
                         sec = Convert.ToInt16(dt_a.Second);
 
@@ -2074,9 +2076,9 @@ namespace kom_ob_3
                         MessageBox.Show("314   verifikace podpisu ");
                     }
 
-                    // Check the signature and return the result.
+                    // Check the signature against the customs certificate and return the result.
 
-                    valid_sign = signedXml.CheckSignature();
+                    valid_sign = signedXml.CheckSignature(new X509Certificate2(cjs_k4).PublicKey.Key);
                 }
                 catch (Exception ss)
                 {
@@ -2184,7 +2186,7 @@ namespace kom_ob_3
         ////////// ZPRACUJ OBALKU ////////////
         //************************************************************************
 
-        public string zpracuj_obalku_3(ref string prac_adr, string cjs1, string cjs6, string cjs_k1, string h_dekl, ref bool valid_sign, bool dells,ref string rppzso)
+        public string zpracuj_obalku_3(ref string prac_adr, string cjs1, string cjs6, string cjs_k1, string h_dekl, string cjs_k4, ref bool valid_sign, bool dells,ref string rppzso)
         {
 
             bool mes = File.Exists(@"mes.txt");
@@ -2202,7 +2204,7 @@ namespace kom_ob_3
 
                 if (verze_obalky_cislo == 2 )
                 {
-                    chyba = zpracuj_obalku_2( ref prac_adr , cjs1, cjs6, cjs_k1, h_dekl, ref valid_sign, dells, ref rppzso);
+                    chyba = zpracuj_obalku_2( ref prac_adr , cjs1, cjs6, cjs_k1, h_dekl, cjs_k4, ref valid_sign, dells, ref rppzso);
                     return chyba;
                 }
                 else
@@ -2346,6 +2348,7 @@ namespace kom_ob_3
                     {
                         MessageBox.Show("60");
                     }
+                    zmena_sys_data = false;
                     //provedu kontrolu platnosti 
                     if (System.DateTime.Now.Date > publicCert2.NotAfter)
                     {
@@ -2424,8 +2427,8 @@ namespace kom_ob_3
 
                     X509Certificate2 certZasifEnc2 = new X509Certificate2(cjs_k1, h_dekl);
 
-                    int int_num = Convert.ToInt32(certZasifEnc2.SerialNumber, 16);
-                    int SerNumInt_01 = int.Parse(h_018);
+                    BigInteger int_num = BigInteger.Parse("0" + certZasifEnc2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger SerNumInt_01 = BigInteger.Parse(h_018);
                     if (int_num != SerNumInt_01)
                     {
                         string udaje_chyba = "Byl zjištěn rozdíl seriových čísel " + '\r' + '\r'
@@ -2475,12 +2478,12 @@ namespace kom_ob_3
                     {
                         vrat_sys_datum = true;
 
-                        DateTime dt_a = DateTime.Now;
+                        DateTime dt_a = DateTime.UtcNow;
 
                         new_year = Convert.ToInt16(dt_a.Year);
                         new_month = Convert.ToInt16(dt_a.Month);
                         new_day = Convert.ToInt16(dt_a.Day);
-                        hour = Convert.ToInt16(dt_a.Hour - 1);
+                        hour = Convert.ToInt16(dt_a.Hour);
                         min = Convert.ToInt16(dt_a.Minute);
                         sec = Convert.ToInt16(dt_a.Second);
 
@@ -2552,10 +2555,10 @@ namespace kom_ob_3
                     {
                         vrat_sys_datum = false;
 
-                        DateTime dt_a = DateTime.Now;
+                        DateTime dt_a = DateTime.UtcNow;
 
 
-                        hour = Convert.ToInt16(dt_a.Hour - 1);
+                        hour = Convert.ToInt16(dt_a.Hour);
                         min = Convert.ToInt16(dt_a.Minute);
                         sec = Convert.ToInt16(dt_a.Second);
 
@@ -2583,7 +2586,7 @@ namespace kom_ob_3
                 {
                     pp1 = pp1.Replace("</Data>", "");
                     pp1 = pp1.Replace("</" + h_010 + ">", "");
-                    pp1 = pp1.Replace("</XmlZprava>", "</" + h_010 + "></Data></XmlZprava>");
+                    pp1 = pp1.Replace("</XmlMessage>", "</" + h_010 + "></Data></XmlMessage>");
                     File.WriteAllText(cjs10, pp1, Encoding.Default);
 
                 }
@@ -2698,9 +2701,9 @@ namespace kom_ob_3
                         MessageBox.Show("314   verifikace podpisu ");
                     }
 
-                    // Check the signature and return the result.
+                    // Check the signature against the customs certificate and return the result.
 
-                    valid_sign = signedXml.CheckSignature();
+                    valid_sign = signedXml.CheckSignature(new X509Certificate2(cjs_k4).PublicKey.Key);
                 }
                 catch (Exception ss)
                 {
@@ -3330,7 +3333,7 @@ namespace kom_ob_3
                 }
 
 
-                p_00 = p_00 + cislo00;
+                p_00 = p_00 + (char)cislo00;
 
             }
 

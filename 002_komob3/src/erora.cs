@@ -27,14 +27,14 @@ namespace kom_ob_3
         public static string datum_cas()
         {
             int rokp, mesicp, denp, hodinyp, minutyp, sekundyp;
-            // Each property reads the clock anew, so a second or day rolling over between reads
-            // can give a mixed stamp.
-            rokp = System.DateTime.Now.Year;
-            mesicp = System.DateTime.Now.Month; ;
-            denp = System.DateTime.Now.Day; ;
-            hodinyp = System.DateTime.Now.Hour; ;
-            minutyp = System.DateTime.Now.Minute;
-            sekundyp = System.DateTime.Now.Second;
+            // The clock is read once, so all fields come from the same moment.
+            DateTime ted = System.DateTime.Now;
+            rokp = ted.Year;
+            mesicp = ted.Month; ;
+            denp = ted.Day; ;
+            hodinyp = ted.Hour; ;
+            minutyp = ted.Minute;
+            sekundyp = ted.Second;
 
             string mmm, ddd;
             string hhh = "";

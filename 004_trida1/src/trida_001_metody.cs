@@ -3048,6 +3048,7 @@ namespace trida_1
             string temp_adr = TPP.p_adresar_temp;
             string arg_claimed_crypt = TPP.p_cjs_uzivatelsky_sifrovaci[TPP.acrp];
             string arg_claimed_pass = TPP.p_heslo_uzivatelsky_sifrovaci[TPP.acrp];
+            string arg_commercial_cert = TPP.p_cjs_celni_verejny_podpis[TPP.acrp];
             
             bool ind01_val = true;
             bool ind01 = true;
@@ -3055,7 +3056,7 @@ namespace trida_1
             string cjs_in3 = "";
             string chyba10;
             chyba10 = ko2.zpracuj_obalku_3(ref   temp_adr, cjs_1, cjs_2,
-                arg_claimed_crypt, arg_claimed_pass, ref  ind01_val, ind01, ref cjs_in3);
+                arg_claimed_crypt, arg_claimed_pass, arg_commercial_cert, ref  ind01_val, ind01, ref cjs_in3);
             
             if (chyba10.Length > 0)
             {
