@@ -163,6 +163,11 @@ namespace tests
             Assert.Equal("<configuration><appSettings /></configuration>", File.ReadAllText(zdroj));
             Assert.Equal(File.ReadAllText(v4_64), File.ReadAllText(kopie));
 
+            // A file that declares UTF-8 is written back in UTF-8.
+            string utf8 = pr.Soubor("utf8.config", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<configuration><appSettings><add key=\"popis\" value=\"Příliš žluťoučký kůň\" /></appSettings></configuration>");
+            Assert.Equal("2", mo.uprava_ma_configu(utf8, ""));
+            Assert.Contains("value=\"Příliš žluťoučký kůň\"", File.ReadAllText(utf8));
+
             string windir = "", cjs_32 = "", cjs_64 = "";
             Assert.Equal("", mo.vrat_cjs_configu(ref windir, ref cjs_32, ref cjs_64));
             Assert.Equal(pr.Adr + "windows\\Microsoft.NET\\Framework\\v2.0.50727\\config\\machine.config", cjs_32);

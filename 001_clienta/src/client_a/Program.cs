@@ -55,34 +55,37 @@ namespace client_a
             if (System.IO.File.Exists("mes.txt") == true)
             {
 
-                string s1 = "Budu provádět \r\n" + "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\gacutil.exe\"" + " -i " + "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\Security.Cryptography.dll\"" + "\r\n";
+                string s1 = "Budu provádět \r\n" + "\"" + Application.StartupPath + "\\servis\\gacutil.exe\"" + " -i " + "\"" + Application.StartupPath + "\\servis\\Security.Cryptography.dll\"" + "\r\n";
                 MessageBox.Show(s1);
             }
            
             System.Diagnostics.Process p;
-            // Paths are built from the current directory, not the executable's folder, and quoted
-            // so spaces survive.
-            string file01 = "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\gacutil.exe\"";
-            string file02 = "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\Security.Cryptography.dll\"";
+            // Paths are built from the executable's folder, whatever the current directory, and
+            // quoted so spaces survive.
+            string file01 = "\"" + Application.StartupPath + "\\servis\\gacutil.exe\"";
+            string file02 = "\"" + Application.StartupPath + "\\servis\\Security.Cryptography.dll\"";
 
             p = new System.Diagnostics.Process();
             p.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             p.StartInfo.FileName = file01;
             p.StartInfo.Arguments = " -i " + file02;
             p.Start();
+            p.WaitForExit();
 
-            file02 = "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\Microsoft.VisualBasic.PowerPacks.Vs.dll\"";
+            file02 = "\"" + Application.StartupPath + "\\servis\\Microsoft.VisualBasic.PowerPacks.Vs.dll\"";
             if (System.IO.File.Exists("mes.txt") == true)
             {
-                string s1 = "Budu provádět \r\n" + "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\gacutil.exe\"" + " -i " + "\"" + System.IO.Directory.GetCurrentDirectory() + "\\servis\\Microsoft.VisualBasic.PowerPacks.Vs.dll\"" + "\r\n";
+                string s1 = "Budu provádět \r\n" + "\"" + Application.StartupPath + "\\servis\\gacutil.exe\"" + " -i " + "\"" + Application.StartupPath + "\\servis\\Microsoft.VisualBasic.PowerPacks.Vs.dll\"" + "\r\n";
                 MessageBox.Show(s1);
             }
 
-            // Reusing p starts a second process. Neither run is awaited, so both installs and the
-            // config edit may overlap.
+            // Reusing p starts a second process. Each run is awaited, so the installs and the
+            // config edit follow one another.
             p.StartInfo.FileName = file01;
             p.StartInfo.Arguments = " -i " + file02;
             p.Start();
+            p.WaitForExit();
+            p.Dispose();
 
             mo_cyranor.trida1 drid = new mo_cyranor.trida1();
             drid.edit_machine_config();

@@ -88,11 +88,10 @@ namespace mo_cyranor
 
                 if (mes) { MessageBox.Show("Byl vytvoren BAT soubor " + cjsBAT); }
 
-                // Process.Start does not wait for the script to finish. The script is deleted 800
-                // ms after start, so the command window may still be running when the file is
-                // gone.
+                // The script is deleted only after it has finished (with the marker file, after the
+                // pause line has been answered).
                 System.Threading.Thread.Sleep(800);
-                Process.Start(cjsBAT);
+                using (Process proc = Process.Start(cjsBAT)) { proc.WaitForExit(); }
                 System.Threading.Thread.Sleep(800);
 
                 if (File.Exists(cjsBAT)) { File.Delete(cjsBAT); }
@@ -114,7 +113,7 @@ namespace mo_cyranor
 
         /// <summary>
         /// Exceptions are caught in each step, so a failure in one file does not stop the others.
-        /// This method returns an empty string on success.
+        /// This method returns an empty string on success, otherwise the steps' error texts.
         /// </summary>
         public string edit_machine_config()
         {
@@ -129,16 +128,16 @@ namespace mo_cyranor
                 // skipped in edit_machine_config_2, so 32-bit only and 2.0-only machines still
                 // work.
                 String cjs_Configu_1 = environmentVariables["windir"].ToString() + @"\Microsoft.NET\Framework\v2.0.50727\config\machine.config"; //cesta do machine.config 32b
-                edit_machine_config_2(cjs_Configu_1);
+                vysledek += edit_machine_config_2(cjs_Configu_1);
 
                 String cjs_Configu_2 = environmentVariables["windir"].ToString() + @"\Microsoft.NET\Framework64\v2.0.50727\config\machine.config"; //cesta do machine.config 64b
-                edit_machine_config_2(cjs_Configu_2);
+                vysledek += edit_machine_config_2(cjs_Configu_2);
 
                 String cjs_Configu_3 = environmentVariables["windir"].ToString() + @"\Microsoft.NET\Framework\v4.0.30319\config\machine.config"; //cesta do machine.config 32b
-                edit_machine_config_2(cjs_Configu_3);
+                vysledek += edit_machine_config_2(cjs_Configu_3);
 
                 String cjs_Configu_4 = environmentVariables["windir"].ToString() + @"\Microsoft.NET\Framework64\v4.0.30319\config\machine.config"; //cesta do machine.config 64b
-                edit_machine_config_2(cjs_Configu_4);
+                vysledek += edit_machine_config_2(cjs_Configu_4);
 
             }
             catch (System.Exception ex)
@@ -236,25 +235,25 @@ namespace mo_cyranor
                 doc.Load(cjs1);
 
                 // Each new element is appended and then found again by its full path, and the path
-                // always picks the first match. If the file already has a mscorlib or
-                // cryptographySettings element without any cryptoClass element, the lookups below
-                // resolve to the existing element, not the one just appended.
+                // always picks the first match. If the file already has a mscorlib,
+                // cryptographySettings, cryptoNameMapping or cryptoClasses element without any
+                // cryptoClass element, that element is used and no second one is appended.
                 XmlNode node = doc.SelectSingleNode("configuration");
                 //----------------------------------
                 XmlNode childnode = doc.CreateNode(XmlNodeType.Element, "mscorlib", null);
-                node.AppendChild(childnode);
+                if (node.SelectSingleNode("mscorlib") == null) node.AppendChild(childnode);
 
                 node = doc.SelectSingleNode("configuration/mscorlib");
                 childnode = doc.CreateNode(XmlNodeType.Element, "cryptographySettings", null);
-                node.AppendChild(childnode);
+                if (node.SelectSingleNode("cryptographySettings") == null) node.AppendChild(childnode);
 
                 node = doc.SelectSingleNode("configuration/mscorlib/cryptographySettings");
                 childnode = doc.CreateNode(XmlNodeType.Element, "cryptoNameMapping", null);
-                node.AppendChild(childnode);
+                if (node.SelectSingleNode("cryptoNameMapping") == null) node.AppendChild(childnode);
 
                 node = doc.SelectSingleNode("configuration/mscorlib/cryptographySettings/cryptoNameMapping");
                 childnode = doc.CreateNode(XmlNodeType.Element, "cryptoClasses", null);
-                node.AppendChild(childnode);
+                if (node.SelectSingleNode("cryptoClasses") == null) node.AppendChild(childnode);
 
                 node = doc.SelectSingleNode("configuration/mscorlib/cryptographySettings/cryptoNameMapping/cryptoClasses");
                 childnode = doc.CreateNode(XmlNodeType.Element, "cryptoClass1", null);
@@ -379,6 +378,7 @@ namespace mo_cyranor
                 reader_2 = new StreamReader(vyst_conf);
 
                 String cjs3 = reader_2.ReadToEnd();
+                Encoding kodovani = reader_2.CurrentEncoding;
 
                 reader_2.Close();
 
@@ -396,10 +396,9 @@ namespace mo_cyranor
                 cjs3 = cjs3.Replace("nameEntry5", "nameEntry");
                 cjs3 = cjs3.Replace("nameEntry6", "nameEntry");
 
-                // The text is written back in code page 1250, whatever encoding the XML
-                // declaration in the file names. Characters outside that code page do not survive
-                // the rewrite.
-                StreamWriter sw2 = new StreamWriter(vyst_conf, false, Encoding.GetEncoding(1250));
+                // The text is written back in the encoding it was read in, so that a file saved as
+                // UTF-8, as its declaration says, stays UTF-8.
+                StreamWriter sw2 = new StreamWriter(vyst_conf, false, kodovani);
                 sw2.WriteLine(cjs3);
 
                 sw2.Close();
