@@ -110,6 +110,13 @@ namespace tests
             int chyb = 0;
             string text = "";
             Assert.Equal("Chyba  cislo 3\r\nIdentifikace účastníka obálky se neshoduje s komunikačním povolením.", tm.send_1(send + "b.xml", 0, ref chyb, ref text, ref TPP));
+
+            // Shown in form mode (value 2), the request is written out for display, not sent again.
+            pr.Obalka(3, "EC01", send + "d.xml");
+            TPP.kod_rez_form_sluz = 2;
+            TPP.p_zobrazovat_cesty_souboru[TPP.acrp] = 2;
+            Assert.Equal(1, Prostredi.ZavirejOkna(() => tm.send_1(send + "d.xml", 0, ref chyb, ref text, ref TPP)));
+            Assert.Equal(2, Cekajici("EC01", "heslo1"));
         }
 
         private void Profil(int i, string povoleni, string heslo)

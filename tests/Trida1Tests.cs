@@ -26,10 +26,10 @@ namespace tests
             return pr.Adr + jmeno + Path.DirectorySeparatorChar;
         }
 
-        [Fact]
-        public void Zabaleni_pred_odeslanim()
+        /// <summary>Profile 0 wraps the files from pred_send whose names start with "abc".</summary>
+        private void Zabalovani(string pred_send)
         {
-            TPP.p_adresar_pred_send[0] = Slozka("pred_send");
+            TPP.p_adresar_pred_send[0] = pred_send;
             TPP.p_adresar_pred_send_arch[0] = Slozka("pred_send_arch");
             TPP.p_aresar_pro_odeslani[0] = Slozka("send");
             TPP.p_zkratka_deklaranta[0] = "abc";
@@ -38,6 +38,12 @@ namespace tests
             TPP.p_heslo_uzivatelsky_podpis[0] = "podpis";
             TPP.p_cjs_celni_verejny_podpis[0] = Prostredi.Data + "celni.cer";
             TPP.cjs_domeny = pr.Soubor("domeny.txt", "CZ529A÷ECS÷\nCZ515A÷ICS÷\n");
+        }
+
+        [Fact]
+        public void Zabaleni_pred_odeslanim()
+        {
+            Zabalovani(Slozka("pred_send"));
             File.WriteAllText(TPP.p_adresar_pred_send[0] + "ABC_001.xml", KomOb3Tests.Zprava);
             File.WriteAllText(TPP.p_adresar_pred_send[0] + "xyz_002.xml", KomOb3Tests.Zprava);
 
@@ -52,6 +58,26 @@ namespace tests
             Assert.Equal(new[] { TPP.p_adresar_pred_send[0] + "xyz_002.xml" }, Directory.GetFiles(TPP.p_adresar_pred_send[0]));
             Assert.Single(Directory.GetFiles(TPP.p_aresar_pro_odeslani[0]));
             Assert.Equal("Bylo vloženo do obálky 1 souborů z 2", TPP.form1_label5_text);
+        }
+
+        [Fact]
+        public void Po_chybe_v_pruchodu_bezi_dalsi_pruchody()
+        {
+            Zabalovani(pr.Adr + "pred_send");
+            TPP.p_pred_send_vlozit_do_obalky[0] = 2;
+            TPP.aresar_pro_odeslani = Slozka("k_odeslani");
+            File.WriteAllText(TPP.cjs_pool_param, Cas(DateTime.Now) + "÷3600÷÷÷÷÷");
+
+            // The send pass fails: the pre-send folder is missing.
+            tm.timer1_Tick_akce(ref TPP);
+            Assert.Contains("timer1_Tick_akce() došlo k chybě", File.ReadAllText(pr.Adr + "log/error.txt"));
+
+            tm.timer1_Tick_akce(ref TPP);
+            Assert.Equal(">>>>>", TPP.form1_label12_text);
+
+            File.WriteAllText(Slozka("pred_send") + "ABC_001.xml", KomOb3Tests.Zprava);
+            tm.timer1_Tick_akce(ref TPP);
+            Assert.Single(Directory.GetFiles(TPP.p_aresar_pro_odeslani[0]));
         }
 
         [Fact]
@@ -130,13 +156,14 @@ namespace tests
             TPP.aresar_pro_odeslani = "send";
             TPP.rezim_behu = 2;
             TPP.win_uziv_jmeno = "jan";
+            TPP.acrp = 2;
             tm.uloz_parametry(ref TPP);
             Assert.Equal(18, File.ReadAllLines(TPP.cjs_parametry).Length);
 
             var nove = new trida_001_parameters_01();
             Assert.Equal("", tm.nacti_parametry(ref nove));
-            Assert.Equal(new object[] { "EC01", "heslo", "podpis.pfx", 2, "https://127.0.0.1:8443/hub", "send", 2, "jan" },
-                new object[] { nove.komunikacni_povoleni, nove.heslo_kom_povoleni, nove.cjs_soub_podpisu, nove.kod_typu, nove.testovaci_url, nove.aresar_pro_odeslani, nove.rezim_behu, nove.win_uziv_jmeno });
+            Assert.Equal(new object[] { "EC01", "heslo", "podpis.pfx", 2, "https://127.0.0.1:8443/hub", "send", 2, 2, "jan" },
+                new object[] { nove.komunikacni_povoleni, nove.heslo_kom_povoleni, nove.cjs_soub_podpisu, nove.kod_typu, nove.testovaci_url, nove.aresar_pro_odeslani, nove.rezim_behu, nove.acrp, nove.win_uziv_jmeno });
 
             tm.cisteni_pole_parametru(ref TPP);
             for (int i = 0; i < 3; i++)

@@ -67,6 +67,8 @@ namespace trida_1
                 return s;
             }
             StreamReader sr1 = new StreamReader(cjs_1);
+            try
+            {
             TPP.komunikacni_povoleni = sr1.ReadLine().Trim();
             TPP.heslo_kom_povoleni = sr1.ReadLine().Trim();
             TPP.nazev_klienta = sr1.ReadLine();
@@ -110,8 +112,13 @@ namespace trida_1
                 TPP.win_uziv_heslo = "";
             }
 
-            TPP.acrp = Convert.ToInt32(sr1.ReadLine());
+            // uloz_parametry writes 18 lines, so acrp is read again only from a further line.
+            if (sr1.Peek() >= 0) TPP.acrp = Convert.ToInt32(sr1.ReadLine());
+            }
+            finally
+            {
             sr1.Close();
+            }
             return "";
         }
 
@@ -566,6 +573,7 @@ namespace trida_1
                 
                 zapis_error(ref   TPP, s,0);
                 TPP.form1_label19_text = "Došlo k chybě. Více v " + TPP.cjs_err;
+                TPP.timer1_Tick_bezi = 0;
                 if (TPP.kod_rez_form_sluz == 2 && TPP.rezim_behu == 1)
                 {
                     System.Windows.Forms.MessageBox.Show(s, "Pozor", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
@@ -640,7 +648,8 @@ namespace trida_1
             }
             TPP.bezi_send = 1;
 
-            
+            try
+            {
             if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "funkce_run_send() 40  pred aktualizace_klicu_spusteni()");
             aktualizace_klicu_spusteni(0, 0, ref   TPP);
             if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "funkce_run_send() 50  po aktualizace_klicu_spusteni()");
@@ -668,8 +677,11 @@ namespace trida_1
                 zobr_prubeh("Odesílání zpráv není povoleno ...", 0, ref   TPP, 0);
                 if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "funkce_run_send() 110 Odesílání zpráv není povoleno ...");
             }
-
+            }
+            finally
+            {
             TPP.bezi_send = 0;
+            }
 
             if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "funkce_run_send() 300  konec, return  ");
             return "";
@@ -1866,8 +1878,6 @@ namespace trida_1
                         };
 
                         Send k = k2 ;
-                        CominHubClient client999 = vytvor_clienta(ref TPP);
-                        Response response999 = client999.ProcessSend(k);
                         string s999 = cesta_jmeno_souboru_2(ref   TPP, "send_1_01.xml");
                         System.Xml.Serialization.XmlSerializer writer =
                         new System.Xml.Serialization.XmlSerializer(typeof(Send));
