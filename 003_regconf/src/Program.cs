@@ -15,16 +15,16 @@ namespace reg_conf
     {
         /// <summary>
         /// The marker file is relative to the current directory, so the setup runs again when
-        /// started from another folder. It is written only after servis_02_a returns, so a crash
-        /// there means the next start tries again.
+        /// started from another folder. It is written only when servis_02_a returns no error, so a
+        /// failed edit or install, or a crash there, means the next start tries again.
         /// </summary>
         static void Main(string[] args)
         {
             string cjs = "servis_ok.txt";
             if (!File.Exists(cjs))
             {
-                servis_02_a();
-                File.AppendAllText(cjs, "Registrace dll provedena " + DateTime.Now.ToString(), Encoding.Default);
+                if (servis_02_a().Length == 0)
+                    File.AppendAllText(cjs, "Registrace dll provedena " + DateTime.Now.ToString(), Encoding.Default);
             }
         }
 
@@ -40,8 +40,8 @@ namespace reg_conf
             bool mes = File.Exists(@"mes.txt");
 
             // The config files are edited before the GAC installs are started, and a failure there
-            // is only shown, not propagated, so the installs run either way.
-            edit_machine_config();
+            // is shown and returned, but the installs run either way.
+            string chyba = edit_machine_config();
 
             // registrace Security.Cryptography.dll
             string cd = Directory.GetCurrentDirectory();
@@ -56,9 +56,10 @@ namespace reg_conf
             if (mes) System.Windows.Forms.MessageBox.Show("Budu provádět \r\n" + poc + " -i " + cjs_dll + "\r\n");
             p01.StartInfo.FileName = poc;
             p01.StartInfo.Arguments = " -i " + cjs_dll;
-            // Start does not wait for gacutil to exit and its exit code is never read, so Main can
-            // write the marker before either install has finished or even if one failed.
+            // Each install is awaited, and a non-zero exit code of gacutil is returned as an error.
             p01.Start();
+            p01.WaitForExit();
+            if (p01.ExitCode != 0) chyba += "Instalace " + cjs_dll + " skončila chybou " + p01.ExitCode + "\r\n";
 
             // registrace
             cjs_dll = "\"" + cd + @"\servis\Microsoft.VisualBasic.PowerPacks.Vs.dll" + "\"";
@@ -68,8 +69,10 @@ namespace reg_conf
             p01.StartInfo.FileName = poc;
             p01.StartInfo.Arguments = " -i " + cjs_dll;
             p01.Start();
+            p01.WaitForExit();
+            if (p01.ExitCode != 0) chyba += "Instalace " + cjs_dll + " skončila chybou " + p01.ExitCode + "\r\n";
 
-            return "";
+            return chyba;
 
         }   // servis_02_a()
 
@@ -95,16 +98,16 @@ namespace reg_conf
                 // remaining paths only if it escapes edit_machine_config_2, which catches its own
                 // errors.
                 string cjs_conf = id["windir"].ToString() + @"\Microsoft.NET\Framework\v2.0.50727\config\machine.config";
-                edit_machine_config_2(cjs_conf);
+                chyba += edit_machine_config_2(cjs_conf);
 
                 cjs_conf = id["windir"].ToString() + @"\Microsoft.NET\Framework64\v2.0.50727\config\machine.config";
-                edit_machine_config_2(cjs_conf);
+                chyba += edit_machine_config_2(cjs_conf);
 
                 cjs_conf = id["windir"].ToString() + @"\Microsoft.NET\Framework\v4.0.30319\config\machine.config";
-                edit_machine_config_2(cjs_conf);
+                chyba += edit_machine_config_2(cjs_conf);
 
                 cjs_conf = id["windir"].ToString() + @"\Microsoft.NET\Framework64\v4.0.30319\config\machine.config";
-                edit_machine_config_2(cjs_conf);
+                chyba += edit_machine_config_2(cjs_conf);
 
 
             }
@@ -218,8 +221,7 @@ namespace reg_conf
                     System.Windows.Forms.MessageBox.Show("Soubor  " + '\r' +
                         " [" + cjs1 + "] " + '\r' + " není zapotřebí upravovat ");
 
-                // This early return leaves the reader open, so the file handle stays held until
-                // the reader is collected.
+                reader.Close();
                 return "1";
             }
             reader.Close();
@@ -466,6 +468,7 @@ namespace reg_conf
             // zbaveni forsaci doplenk :-)
             System.IO.StreamReader sr = new System.IO.StreamReader(cjs);
             string eci = sr.ReadToEnd();
+            Encoding kodovani = sr.CurrentEncoding;
             sr.Close();
 
             // The numbered names cryptoClass1..3 and nameEntry1..6 exist only so each new element
@@ -483,8 +486,10 @@ namespace reg_conf
             eci = eci.Replace("nameEntry6", "nameEntry");
 
             // zapis
+            // Written back in the encoding it was read in, so that a file saved as UTF-8, as its
+            // declaration says, stays UTF-8.
             System.IO.StreamWriter sw = new System.IO.StreamWriter(cjs, false,
-                Encoding.GetEncoding(1250));
+                kodovani);
             // WriteLine adds a trailing newline after the document.
             sw.WriteLine(eci);
             sw.Close();
