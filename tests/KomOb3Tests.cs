@@ -106,7 +106,6 @@ namespace tests
             Assert.StartsWith("Byl zjištěn rozdíl seriových čísel", chyba);
 
             // The next decryption does not set the clock (here that would fail, as there is no kernel32).
-
             Assert.Equal(0, Prostredi.ZavirejOkna(() => chyba = Otevri(obalka, "celni.pfx", "sifra", ref valid_sign)));
             Assert.Equal("", chyba);
             Assert.True(valid_sign);
@@ -209,7 +208,7 @@ namespace tests
         }
 
         [Fact]
-        public void Azbuka_na_cisla_kodove_stranky()
+        public void Azbuka_na_znaky_kodove_stranky()
         {
             Assert.Equal("\u00C0\u00FFA\u00A8", ko.uni_do_asci("АяAЁ"));
         }
