@@ -31,6 +31,12 @@ namespace kom_ob_3
         private short old_day;
 
 
+        // The serial number as a whole number of any length; the leading 0 keeps it positive.
+        private static BigInteger seriove_cislo(X509Certificate2 cert)
+        {
+            return BigInteger.Parse("0" + cert.SerialNumber, NumberStyles.HexNumber);
+        }
+
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool SetSystemTime([In] ref SYSTEMTIME st);
 
@@ -236,7 +242,7 @@ namespace kom_ob_3
                 X509Certificate2 publicCert = new X509Certificate2(cert);
 
                 string Issuer = publicCert.Issuer;
-                string SerNumInt = BigInteger.Parse("0" + publicCert.SerialNumber, NumberStyles.HexNumber).ToString();
+                string SerNumInt = seriove_cislo(publicCert).ToString();
 
 
                 //provedu kontrolu platnosti 
@@ -266,7 +272,7 @@ namespace kom_ob_3
 
                 if (mes == true)
                 {
-                    BigInteger int_num = BigInteger.Parse("0" + publicCert2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger int_num = seriove_cislo(publicCert2);
                     string cert_udaje = "X509 Version {0}  " +
                         publicCert2.Version + '\r' +
                         "1     " + publicCert2.Subject + '\r' +
@@ -670,7 +676,7 @@ namespace kom_ob_3
                 X509Certificate2 publicCert = new X509Certificate2(cert);
 
                 string Issuer = publicCert.Issuer;
-                string SerNumInt = BigInteger.Parse("0" + publicCert.SerialNumber, NumberStyles.HexNumber).ToString();
+                string SerNumInt = seriove_cislo(publicCert).ToString();
 
 
                 //provedu kontrolu platnosti 
@@ -700,7 +706,7 @@ namespace kom_ob_3
 
                 if (mes == true)
                 {
-                    BigInteger int_num = BigInteger.Parse("0" + publicCert2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger int_num = seriove_cislo(publicCert2);
                     string cert_udaje = "X509 Version {0}  " +
                         publicCert2.Version + '\r' +
                         "1     " + publicCert2.Subject + '\r' +
@@ -1802,7 +1808,7 @@ namespace kom_ob_3
 
                     X509Certificate2 certZasifEnc2 = new X509Certificate2(cjs_k1, h_dekl);
 
-                    BigInteger int_num = BigInteger.Parse("0" + certZasifEnc2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger int_num = seriove_cislo(certZasifEnc2);
                     BigInteger SerNumInt_01 = BigInteger.Parse(h_018);
                     if (int_num != SerNumInt_01)
                     {
@@ -2427,7 +2433,7 @@ namespace kom_ob_3
 
                     X509Certificate2 certZasifEnc2 = new X509Certificate2(cjs_k1, h_dekl);
 
-                    BigInteger int_num = BigInteger.Parse("0" + certZasifEnc2.SerialNumber, NumberStyles.HexNumber);
+                    BigInteger int_num = seriove_cislo(certZasifEnc2);
                     BigInteger SerNumInt_01 = BigInteger.Parse(h_018);
                     if (int_num != SerNumInt_01)
                     {
