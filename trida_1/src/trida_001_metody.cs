@@ -1447,7 +1447,6 @@ namespace trida_1
             if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "odesli_obsah_adresare() 30  ");
 
             int pocet_px = 0;
-            form_cokolada_1 myform1 = new form_cokolada_1();
             TPP.form1_progressBar1_Value = 0;
 
             cekej();
