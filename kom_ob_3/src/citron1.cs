@@ -3238,7 +3238,7 @@ namespace kom_ob_3
 
             for (int i = 0; i < ch.Length; i++)
             {
-                int p_007 = (int)ch[i];
+                int p_007 = ch[i];
                 
                 switch (p_007)
                 {

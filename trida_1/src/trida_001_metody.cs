@@ -163,10 +163,9 @@ namespace trida_1
             string m_txt, d_txt, h_txt, i_txt, s_txt;
             if (posun_den != 0)
             {
-                // 864000000000 ticks are one day (10,000,000 ticks per second times 86,400
-                // seconds), so posun_den = -1 moves the time back exactly 24 hours and posun_den =
-                // 2 moves it forward 48 hours.
-                dt = new DateTime(dt.Ticks + 864000000000 * posun_den);
+                // posun_den = -1 moves the time back exactly 24 hours and posun_den = 2 moves it
+                // forward 48 hours.
+                dt = new DateTime(dt.Ticks + TimeSpan.TicksPerDay * posun_den);
             }
             r = dt.Year;
             m = dt.Month;
@@ -807,7 +806,7 @@ namespace trida_1
                     cekej();
                     // Progress is based on the item's position. Example: the second of 4 messages
                     // gives (1+1)/4*100 = 50. The cap at 100 guards against rounding above it.
-                    int prubehx =(int)( ((x + 1d) / (double)psks) * 100d);
+                    int prubehx =(int)( ((x + 1d) / psks) * 100d);
                     if(prubehx > 100)
                     {
                         prubehx = 100; 
@@ -1267,9 +1266,8 @@ namespace trida_1
                     TPP.run_send = 1;
                     TPP.run_pool = 0;
                     TPP.run_get = 1;
-                    // The tick difference is divided by 10,000,000 to get whole seconds. Example:
-                    // 2.5 s gives 2.
-                    long k_rozd = (datum_konani_pool_nove.Ticks -datum_dnes.Ticks ) / 10000000;
+                    // Whole seconds, truncated. Example: 2.5 s gives 2.
+                    long k_rozd = (datum_konani_pool_nove.Ticks -datum_dnes.Ticks ) / TimeSpan.TicksPerSecond;
                     string s = "Do dalšího spuštění zbývá " + k_rozd + " sekund.";
                     if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "aktualizace_klicu_spusteni() 150  interval cekani mezi cykly pool = " + NePoIn.ToString() + "   datetime provedení pool = " + datum_konani_pool.ToString() + " Do dalšího spuštění zbývá " + k_rozd + " sekund.");
                     if (hlas_1 == 1) zobr_prubeh(s, 0, ref   TPP, 0);
@@ -1474,7 +1472,7 @@ namespace trida_1
                 
                 // With e counting from 1, the percentage is always between 1 and 100, so the guard
                 // passes. Example: the 3rd of 4 files gives 75.
-                int pp_px14 = (int)(((double)e) / ((double)p) * 100);
+                int pp_px14 = (int)(((double)e) / p * 100);
                 if (pp_px14 > 0 && pp_px14 <= 100)
                 {
 
@@ -1621,7 +1619,7 @@ namespace trida_1
                 foreach (FileInfo f in info)
                 {
                     e = e + 1;
-                    int pp_px13 = (int)(((double)e) / ((double)p) * 100);
+                    int pp_px13 = (int)(((double)e) / p * 100);
                     TPP.form1_progressBar1_Value = pp_px13;
                     TPP.form1_label5_text = "Vkládám soubor " + cesta + f.Name + " do obalky";
 
