@@ -203,7 +203,6 @@ namespace kom_ob_3
                 string user_identifier = Ident1;
 
                 string scenario_guid = Guid.NewGuid().ToString();
-                string scenario_guid_pro_zamenu = scenario_guid;
                 vh_02 = scenario_guid;
 
 
@@ -339,9 +338,6 @@ namespace kom_ob_3
                     MessageBox.Show("300  vytvor_obalku_2  ");
                 }
              
-                XmlWriterSettings docsettings = new XmlWriterSettings();
-                docsettings.Indent = false;
-                docsettings.NewLineOnAttributes = true;
                 
                 XmlTextWriter writer = new XmlTextWriter(zdroj1, System.Text.Encoding.UTF8);
                 
@@ -637,7 +633,6 @@ namespace kom_ob_3
                 string user_identifier = Ident1;
 
                 string scenario_guid = Guid.NewGuid().ToString();
-                string scenario_guid_pro_zamenu = scenario_guid;
                 vh_02 = scenario_guid;
 
 
@@ -773,9 +768,6 @@ namespace kom_ob_3
                     MessageBox.Show("300  vytvor_obalku_2  ");
                 }
 
-                XmlWriterSettings docsettings = new XmlWriterSettings();
-                docsettings.Indent = false;
-                docsettings.NewLineOnAttributes = true;
 
 
                 //Změny XML pro obálku 3
@@ -2086,7 +2078,7 @@ namespace kom_ob_3
 
                     valid_sign = signedXml.CheckSignature(new X509Certificate2(cjs_k4).PublicKey.Key);
                 }
-                catch (Exception ss)
+                catch (Exception)
                 {
                  valid_sign = false; 
                 }
@@ -2711,7 +2703,7 @@ namespace kom_ob_3
 
                     valid_sign = signedXml.CheckSignature(new X509Certificate2(cjs_k4).PublicKey.Key);
                 }
-                catch (Exception ss)
+                catch (Exception)
                 {
                     valid_sign = false;
                 }

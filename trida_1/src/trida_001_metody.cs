@@ -1057,8 +1057,7 @@ namespace trida_1
                     {
                         Response response = null;
                         int psks = 0;
-                        string vvv2;
-                        vvv2 = akce_pool(TPP.komunikacni_povoleni.Trim(),
+                        akce_pool(TPP.komunikacni_povoleni.Trim(),
                         TPP.heslo_kom_povoleni.Trim(),
                         TPP.nazev_klienta,
                         TPP.verze_klienta, ref response, ref psks, TPP.cjs_pool_param, ref   TPP);
@@ -1076,8 +1075,7 @@ namespace trida_1
                     f_akce = 1;
                     Response response = null;
                     int psks = 0;
-                    string vvv2;
-                    vvv2 = akce_pool(TPP.p_komunikacni_povoleni[TPP.acrp].Trim(),
+                    akce_pool(TPP.p_komunikacni_povoleni[TPP.acrp].Trim(),
                     TPP.p_heslo_kom_povoleni[TPP.acrp].Trim(),
                     TPP.p_nazev_klienta[TPP.acrp],
                     TPP.p_verze_klienta[TPP.acrp], ref response, ref psks, "", ref   TPP);
@@ -1874,12 +1872,11 @@ namespace trida_1
                             EcrEnvelope = xmlDoc.DocumentElement
                         };
 
-                        Send k = k2 ;
                         string s999 = cesta_jmeno_souboru_2(ref   TPP, "send_1_01.xml");
                         System.Xml.Serialization.XmlSerializer writer =
                         new System.Xml.Serialization.XmlSerializer(typeof(Send));
                         StreamWriter stream_20 = new StreamWriter(s999);
-                        writer.Serialize(stream_20, k);
+                        writer.Serialize(stream_20, k2);
                         stream_20.Close();
                         string ss_20 = "send_1() " + CrLf
                             + CrLf + " XML soubor před odesláním =[" + s999 + "]"
