@@ -935,20 +935,20 @@ namespace kom_ob_3
             int minuta = DateTime.Now.Minute;
             int sekunda = DateTime.Now.Second;
 
-            string RRRR_D1 = "";
-            string RRRR_D2 = "";
-            string RRRR_D3 = "";
-            string RRRR_D4 = "";
-            string RRRR_D5 = "";
+            string m_txt = "";
+            string d_txt = "";
+            string h_txt = "";
+            string i_txt = "";
+            string s_txt = "";
 
-            if (mesic < 10) RRRR_D1 = "0";
-            if (den < 10) RRRR_D2 = "0";
-            if (hod < 10) RRRR_D3 = "0";
-            if (minuta < 10) RRRR_D4 = "0";
-            if (sekunda < 10) RRRR_D5 = "0";
+            if (mesic < 10) m_txt = "0";
+            if (den < 10) d_txt = "0";
+            if (hod < 10) h_txt = "0";
+            if (minuta < 10) i_txt = "0";
+            if (sekunda < 10) s_txt = "0";
 
             string retez = "";
-            retez = rok.ToString() + "-" + RRRR_D1 + mesic.ToString() + "-" + RRRR_D2 + den.ToString() + "T" + RRRR_D3 + hod.ToString() + ":" + RRRR_D4 + minuta.ToString() + ":" + RRRR_D5 + sekunda.ToString();
+            retez = rok.ToString() + "-" + m_txt + mesic.ToString() + "-" + d_txt + den.ToString() + "T" + h_txt + hod.ToString() + ":" + i_txt + minuta.ToString() + ":" + s_txt + sekunda.ToString();
 
 
             return retez;
@@ -3223,119 +3223,119 @@ namespace kom_ob_3
 
 
             char[] ch = retez.ToCharArray();
-           string  p_00;
-            int cislo00 = 0;
+           string  vysledek;
+            int cislo = 0;
   
-            p_00 = "";
+            vysledek = "";
 
             for (int i = 0; i < ch.Length; i++)
             {
-                int p_007 = ch[i];
+                int kod_znaku = ch[i];
                 
-                switch (p_007)
+                switch (kod_znaku)
                 {
-                    case 1027: cislo00 = 129; break;
-                    case 1107: cislo00 = 131; break;
-                    case 1033: cislo00 = 138; break;
-                    case 1034: cislo00 = 140; break;
-                    case 1036: cislo00 = 141; break;
-                    case 1039: cislo00 = 143; break;
-                    case 1106: cislo00 = 144; break;
-                    case 1113: cislo00 = 154; break;
-                    case 1114: cislo00 = 156; break;
-                    case 1116: cislo00 = 157; break;
-                    case 1119: cislo00 = 159; break;
-                    case 1038: cislo00 = 161; break;
-                    case 1118: cislo00 = 162; break;
-                    case 1032: cislo00 = 163; break;
-                    case 1025: cislo00 = 168; break;
-                    case 1028: cislo00 = 170; break;
-                    case 1031: cislo00 = 175; break;
-                    case 1030: cislo00 = 178; break;
-                    case 1110: cislo00 = 179; break;
-                    case 1105: cislo00 = 184; break;
-                    case 1108: cislo00 = 186; break;
-                    case 1112: cislo00 = 188; break;
-                    case 1029: cislo00 = 189; break;
-                    case 1109: cislo00 = 190; break;
-                    case 1111: cislo00 = 191; break;
-                    case 1040: cislo00 = 192; break;       //А
-                    case 1041: cislo00 = 193; break;		   //Б
-                    case 1042: cislo00 = 194; break;		   //В
-                    case 1043: cislo00 = 195; break;		   //Г
-                    case 1044: cislo00 = 196; break;		   //Д
-                    case 1045: cislo00 = 197; break;		   //Е
-                    case 1046: cislo00 = 198; break;		   //Ж
-                    case 1047: cislo00 = 199; break;		   //З
-                    case 1048: cislo00 = 200; break;		   //И
-                    case 1049: cislo00 = 201; break;		   //Й
-                    case 1050: cislo00 = 202; break;		   //К
-                    case 1051: cislo00 = 203; break;		   //Л
-                    case 1052: cislo00 = 204; break;		   //М
-                    case 1053: cislo00 = 205; break;		   //Н
-                    case 1054: cislo00 = 206; break;		   //О
-                    case 1055: cislo00 = 207; break;		   //П
-                    case 1056: cislo00 = 208; break;		   //Р
-                    case 1057: cislo00 = 209; break;		   //С
-                    case 1058: cislo00 = 210; break;		   //Т
-                    case 1059: cislo00 = 211; break;		   //У
-                    case 1060: cislo00 = 212; break;		   //Ф
-                    case 1061: cislo00 = 213; break;		   //Х
-                    case 1062: cislo00 = 214; break;		   //Ц
-                    case 1063: cislo00 = 215; break;		   //Ч
-                    case 1064: cislo00 = 216; break;		   //Ш
-                    case 1065: cislo00 = 217; break;		   //Щ
-                    case 1066: cislo00 = 218; break;
-                    case 1067: cislo00 = 219; break;		   //Ы
-                    case 1068: cislo00 = 220; break;		   //Ь
-                    case 1069: cislo00 = 221; break;		   //Э
-                    case 1070: cislo00 = 222; break;		   //Ю
-                    case 1071: cislo00 = 223; break;		   //Я
-                    case 1072: cislo00 = 224; break;		   //а
-                    case 1073: cislo00 = 225; break;		   //б
-                    case 1074: cislo00 = 226; break;		   //в
-                    case 1075: cislo00 = 227; break;		   //г
-                    case 1076: cislo00 = 228; break;		   //д
-                    case 1077: cislo00 = 229; break;		   //е
-                    case 1078: cislo00 = 230; break;		   //ж
-                    case 1079: cislo00 = 231; break;		   //з
-                    case 1080: cislo00 = 232; break;		   //и
-                    case 1081: cislo00 = 233; break;		   //й
-                    case 1082: cislo00 = 234; break;		   //к
-                    case 1083: cislo00 = 235; break;		   //л
-                    case 1084: cislo00 = 236; break;		   //м
-                    case 1085: cislo00 = 237; break;		   //н
-                    case 1086: cislo00 = 238; break;		   //о
-                    case 1087: cislo00 = 239; break;		   //п
-                    case 1088: cislo00 = 240; break;		   //р
-                    case 1089: cislo00 = 241; break;		   //с
-                    case 1090: cislo00 = 242; break;		   //т
-                    case 1091: cislo00 = 243; break;		   //у
-                    case 1092: cislo00 = 244; break;		   //ф
-                    case 1093: cislo00 = 245; break;		   //х
-                    case 1094: cislo00 = 246; break;		   //ц
-                    case 1095: cislo00 = 247; break;		   //ч
-                    case 1096: cislo00 = 248; break;		   //ш
-                    case 1097: cislo00 = 249; break;		   //щ
-                    case 1098: cislo00 = 250; break;		   //ъ
-                    case 1099: cislo00 = 251; break;		   //ы
-                    case 1100: cislo00 = 252; break;		   //ь
-                    case 1101: cislo00 = 253; break;		   //э
-                    case 1102: cislo00 = 254; break;		   //ю
-                    case 1103: cislo00 = 255; break;		   //я
+                    case 1027: cislo = 129; break;
+                    case 1107: cislo = 131; break;
+                    case 1033: cislo = 138; break;
+                    case 1034: cislo = 140; break;
+                    case 1036: cislo = 141; break;
+                    case 1039: cislo = 143; break;
+                    case 1106: cislo = 144; break;
+                    case 1113: cislo = 154; break;
+                    case 1114: cislo = 156; break;
+                    case 1116: cislo = 157; break;
+                    case 1119: cislo = 159; break;
+                    case 1038: cislo = 161; break;
+                    case 1118: cislo = 162; break;
+                    case 1032: cislo = 163; break;
+                    case 1025: cislo = 168; break;
+                    case 1028: cislo = 170; break;
+                    case 1031: cislo = 175; break;
+                    case 1030: cislo = 178; break;
+                    case 1110: cislo = 179; break;
+                    case 1105: cislo = 184; break;
+                    case 1108: cislo = 186; break;
+                    case 1112: cislo = 188; break;
+                    case 1029: cislo = 189; break;
+                    case 1109: cislo = 190; break;
+                    case 1111: cislo = 191; break;
+                    case 1040: cislo = 192; break;       //А
+                    case 1041: cislo = 193; break;		   //Б
+                    case 1042: cislo = 194; break;		   //В
+                    case 1043: cislo = 195; break;		   //Г
+                    case 1044: cislo = 196; break;		   //Д
+                    case 1045: cislo = 197; break;		   //Е
+                    case 1046: cislo = 198; break;		   //Ж
+                    case 1047: cislo = 199; break;		   //З
+                    case 1048: cislo = 200; break;		   //И
+                    case 1049: cislo = 201; break;		   //Й
+                    case 1050: cislo = 202; break;		   //К
+                    case 1051: cislo = 203; break;		   //Л
+                    case 1052: cislo = 204; break;		   //М
+                    case 1053: cislo = 205; break;		   //Н
+                    case 1054: cislo = 206; break;		   //О
+                    case 1055: cislo = 207; break;		   //П
+                    case 1056: cislo = 208; break;		   //Р
+                    case 1057: cislo = 209; break;		   //С
+                    case 1058: cislo = 210; break;		   //Т
+                    case 1059: cislo = 211; break;		   //У
+                    case 1060: cislo = 212; break;		   //Ф
+                    case 1061: cislo = 213; break;		   //Х
+                    case 1062: cislo = 214; break;		   //Ц
+                    case 1063: cislo = 215; break;		   //Ч
+                    case 1064: cislo = 216; break;		   //Ш
+                    case 1065: cislo = 217; break;		   //Щ
+                    case 1066: cislo = 218; break;
+                    case 1067: cislo = 219; break;		   //Ы
+                    case 1068: cislo = 220; break;		   //Ь
+                    case 1069: cislo = 221; break;		   //Э
+                    case 1070: cislo = 222; break;		   //Ю
+                    case 1071: cislo = 223; break;		   //Я
+                    case 1072: cislo = 224; break;		   //а
+                    case 1073: cislo = 225; break;		   //б
+                    case 1074: cislo = 226; break;		   //в
+                    case 1075: cislo = 227; break;		   //г
+                    case 1076: cislo = 228; break;		   //д
+                    case 1077: cislo = 229; break;		   //е
+                    case 1078: cislo = 230; break;		   //ж
+                    case 1079: cislo = 231; break;		   //з
+                    case 1080: cislo = 232; break;		   //и
+                    case 1081: cislo = 233; break;		   //й
+                    case 1082: cislo = 234; break;		   //к
+                    case 1083: cislo = 235; break;		   //л
+                    case 1084: cislo = 236; break;		   //м
+                    case 1085: cislo = 237; break;		   //н
+                    case 1086: cislo = 238; break;		   //о
+                    case 1087: cislo = 239; break;		   //п
+                    case 1088: cislo = 240; break;		   //р
+                    case 1089: cislo = 241; break;		   //с
+                    case 1090: cislo = 242; break;		   //т
+                    case 1091: cislo = 243; break;		   //у
+                    case 1092: cislo = 244; break;		   //ф
+                    case 1093: cislo = 245; break;		   //х
+                    case 1094: cislo = 246; break;		   //ц
+                    case 1095: cislo = 247; break;		   //ч
+                    case 1096: cislo = 248; break;		   //ш
+                    case 1097: cislo = 249; break;		   //щ
+                    case 1098: cislo = 250; break;		   //ъ
+                    case 1099: cislo = 251; break;		   //ы
+                    case 1100: cislo = 252; break;		   //ь
+                    case 1101: cislo = 253; break;		   //э
+                    case 1102: cislo = 254; break;		   //ю
+                    case 1103: cislo = 255; break;		   //я
 
-                    default: cislo00 = p_007; break;
+                    default: cislo = kod_znaku; break;
 
 
 
                 }
 
 
-                p_00 = p_00 + (char)cislo00;
+                vysledek = vysledek + (char)cislo;
 
             }
 
-            return p_00;
+            return vysledek;
         }
     }
 }

@@ -765,7 +765,7 @@ namespace trida_1
                 TPP.Unavailability[zx] = "";
             }
 
-            int my_persp = psks;
+            int pocet_zprav = psks;
             int pocet_odebranych = 0;
             int x = 0;
             try
@@ -957,7 +957,7 @@ namespace trida_1
             }
             else
             {
-                TPP.form1_label5_text = "Bylo staženo " + pocet_odebranych.ToString().Trim() + " souborů z " + my_persp.ToString().Trim();
+                TPP.form1_label5_text = "Bylo staženo " + pocet_odebranych.ToString().Trim() + " souborů z " + pocet_zprav.ToString().Trim();
                 cekej();
                 zapis_do_logu(ref   TPP, TPP.form1_label5_text);
             }
@@ -1470,12 +1470,12 @@ namespace trida_1
                 
                 // With e counting from 1, the percentage is always between 1 and 100, so the guard
                 // passes. Example: the 3rd of 4 files gives 75.
-                int pp_px14 = (int)(((double)e) / p * 100);
-                if (pp_px14 > 0 && pp_px14 <= 100)
+                int procento = (int)(((double)e) / p * 100);
+                if (procento > 0 && procento <= 100)
                 {
 
                     if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "odesli_obsah_adresare() 60_a   ");
-                    TPP.form1_progressBar1_Value = pp_px14;
+                    TPP.form1_progressBar1_Value = procento;
                     cekej();
                     if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "odesli_obsah_adresare() 60_b   ");
                     TPP.form1_label5_text = "Odesílám soubor " + cesta + f.Name;
@@ -1502,11 +1502,11 @@ namespace trida_1
 
                         if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "odesli_obsah_adresare() 62   ");
 
-                        int poo3 = 0;
+                        int pocet_chyb = 0;
                         string textBox2_text14 = "";
-                        send_1(cjs1, 0, ref poo3, ref textBox2_text14, ref  TPP);
+                        send_1(cjs1, 0, ref pocet_chyb, ref textBox2_text14, ref  TPP);
                         if (TPP.mes_1 == 1) zapis_do_logu(ref   TPP, "odesli_obsah_adresare() 70   ");
-                        if (poo3 == 0)
+                        if (pocet_chyb == 0)
                         {
                             pocet_px = pocet_px + 1;
                         }
@@ -1617,8 +1617,8 @@ namespace trida_1
                 foreach (FileInfo f in info)
                 {
                     e = e + 1;
-                    int pp_px13 = (int)(((double)e) / p * 100);
-                    TPP.form1_progressBar1_Value = pp_px13;
+                    int procento = (int)(((double)e) / p * 100);
+                    TPP.form1_progressBar1_Value = procento;
                     TPP.form1_label5_text = "Vkládám soubor " + cesta + f.Name + " do obalky";
 
                     string cjs1 = cesta + f.Name;
@@ -2268,9 +2268,9 @@ namespace trida_1
 
                 // Read the file
 
-                XmlTextReader tryr1 = new XmlTextReader(FileName);
-                Doc.Load(tryr1);
-                tryr1.Close();
+                XmlTextReader ctecka = new XmlTextReader(FileName);
+                Doc.Load(ctecka);
+                ctecka.Close();
 
                 // Create a SignedXml object.
                 SignedXml signedXml = new SignedXml(Doc);
@@ -2589,7 +2589,7 @@ namespace trida_1
             t_soubor_request = cesta_jmeno_souboru_2(ref   TPP, "confirm_01.xml");
             soub_vytvoreny_podpisem = cesta_jmeno_souboru_2(ref   TPP, "confirm_01.xml");
             vz_soub = cesta_jmeno_souboru_2(ref   TPP, "confirm_01.xml");
-            string s16y = "";
+            string chyba_potvrzeni = "";
             if (File.Exists(POP[3]) == false )
             {
                 s = "Soubor " + POP[3] + " pro vytvořená hash nebyl nalezen";
@@ -2702,8 +2702,8 @@ namespace trida_1
                     string err_num1, err_text1;
                     err_num1 = response.Error.Code.ToString();
                     err_text1 = response.Error.Description;
-                    s16y = err_num1 + CrLf + err_text1;
-                    zapis_error(ref TPP, s16y, 0);
+                    chyba_potvrzeni = err_num1 + CrLf + err_text1;
+                    zapis_error(ref TPP, chyba_potvrzeni, 0);
                     TPP.form1_label19_text = "Došlo k chybě. Více v " + TPP.cjs_err;
                     cekej();
                     if (kod_message == 1 && TPP.kod_rez_form_sluz == 2 && TPP.rezim_behu == 1)
@@ -2714,7 +2714,7 @@ namespace trida_1
             }
 
 
-            return (s16y);
+            return (chyba_potvrzeni);
         }
 
 
@@ -2735,9 +2735,9 @@ namespace trida_1
                 XmlDsigC14NTransform transform1 = new XmlDsigC14NTransform();
 
                 transform1.LoadInput(xmlDoc);
-                System.Security.Cryptography.SHA256 ol = System.Security.Cryptography.SHA256.Create();
+                System.Security.Cryptography.SHA256 sha256 = System.Security.Cryptography.SHA256.Create();
                 string hashString;
-                hashString = BitConverter.ToString(ol.ComputeHash(transform1.GetOutput(typeof(System.IO.Stream)) as System.IO.Stream)).Replace("-", string.Empty);
+                hashString = BitConverter.ToString(sha256.ComputeHash(transform1.GetOutput(typeof(System.IO.Stream)) as System.IO.Stream)).Replace("-", string.Empty);
                 return (hashString);
         }
 
@@ -2856,44 +2856,44 @@ namespace trida_1
             }
             catch (Exception) { } 
 
-            string s1101;
-            string s1102;
-            string s1103;
-            string s1104;
-            string s1105;
-            string s1106;
-            s1101 = "";
-            s1102 = "";
-            s1103 = "";
-            s1104 = "";
-            s1105 = "";
-            s1106 = "";
+            string dt_konani_pool;
+            string interval_pool;
+            string popis_nedostupnosti;
+            string nedostupnost_od;
+            string typ_nedostupnosti;
+            string nedostupnost_do;
+            dt_konani_pool = "";
+            interval_pool = "";
+            popis_nedostupnosti = "";
+            nedostupnost_od = "";
+            typ_nedostupnosti = "";
+            nedostupnost_do = "";
             if (response.PollInfo != null)
             {
-                s1102 = response.PollInfo.NextPollIn.ToString();
+                interval_pool = response.PollInfo.NextPollIn.ToString();
                 if (response.PollInfo.Unavailability != null)
                 {
                     // Only the first announced outage is stored. Any further ones are not kept.
-                    s1103 = response.PollInfo.Unavailability[0].Description;
-                    s1104 = response.PollInfo.Unavailability[0].From;
-                    s1105 = response.PollInfo.Unavailability[0].Type.ToString();
-                    s1106 = response.PollInfo.Unavailability[0].Until;
+                    popis_nedostupnosti = response.PollInfo.Unavailability[0].Description;
+                    nedostupnost_od = response.PollInfo.Unavailability[0].From;
+                    typ_nedostupnosti = response.PollInfo.Unavailability[0].Type.ToString();
+                    nedostupnost_do = response.PollInfo.Unavailability[0].Until;
                 }
             }
-            s1101 = new_DateTime(System.DateTime.Now, 5, 0);
+            dt_konani_pool = new_DateTime(System.DateTime.Now, 5, 0);
             if (TPP.seznam_pp_uzivatelu == 0)
             {
-                s4 = s1101 + "÷" + s1102 + "÷" + s1103 + "÷" + s1104 + "÷" + s1105 + "÷" + s1106 + "÷";
+                s4 = dt_konani_pool + "÷" + interval_pool + "÷" + popis_nedostupnosti + "÷" + nedostupnost_od + "÷" + typ_nedostupnosti + "÷" + nedostupnost_do + "÷";
                 System.IO.File.WriteAllText(cjs_pool, s4, Encoding.Default);
             }
             else
             {
-                TPP.p_dt_konani_pool[TPP.acrp] = s1101;
-                TPP.p_NePoIn[TPP.acrp] = s1102;
-                TPP.p_Description[TPP.acrp] = s1103;
-                TPP.p_From[TPP.acrp] = s1104;
-                TPP.p_Type[TPP.acrp] = s1105;
-                TPP.p_Until[TPP.acrp] = s1106;
+                TPP.p_dt_konani_pool[TPP.acrp] = dt_konani_pool;
+                TPP.p_NePoIn[TPP.acrp] = interval_pool;
+                TPP.p_Description[TPP.acrp] = popis_nedostupnosti;
+                TPP.p_From[TPP.acrp] = nedostupnost_od;
+                TPP.p_Type[TPP.acrp] = typ_nedostupnosti;
+                TPP.p_Until[TPP.acrp] = nedostupnost_do;
             }
 
             return ("");
