@@ -13,7 +13,7 @@ namespace tests
 
         /// <summary>
         /// Runs reg_conf.exe under Mono in the working folder, with windir set. Its gacutil
-        /// launches can't start under Mono (PLAN), so the run ends with their exception.
+        /// launches can't start under Mono, so the run ends with their exception.
         /// </summary>
         private void SpustRegConf(string windir)
         {

@@ -18,7 +18,7 @@ namespace kom_ob_3
             retezec = string.Format(text, args);
             string soubor;
             // Relative path, so the file lands in the process's current directory; the trailing
-            // space is part of the name as given.
+            // space is part of the name.
             soubor="obalka_2.err ";
             retezec = datum_cas() + "   " + retezec;
             // Creates the file if absent; IO failures propagate to the caller.

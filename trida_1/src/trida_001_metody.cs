@@ -286,7 +286,7 @@ namespace trida_1
         }
 
         /// <summary>
-        /// Loads the profile table from TPP.cjs_uzivatelule. It clears all prppu slots first, so
+        /// Loads the profile table from TPP.cjs_uzivatele. It clears all prppu slots first, so
         /// slots beyond the last line are left empty, and an empty user name marks a slot as unused
         /// everywhere else.
         /// </summary>
@@ -1005,8 +1005,8 @@ namespace trida_1
         }
         
         /// <summary>
-        /// Runs only on the first start. The double call is explained by the existing comment. A
-        /// forced poll follows if the flags allow it.
+        /// Runs only on the first start. The flags are refreshed twice because of a problem with
+        /// establishing the connection. A forced poll follows if the flags allow it.
         /// </summary>
         public string aktualizace_klicu_spusteni_0( ref  trida_001_parameters_01   TPP)
         {
